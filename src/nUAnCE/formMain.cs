@@ -195,6 +195,7 @@ namespace nUAnCE
 		
 		private void ProcessLoginNode(EDFNode node)
 		{
+			bLoggedIn = true;
 		}
 
 		private void menuFileSaveConfig_Click(object sender, System.EventArgs e)
@@ -208,8 +209,6 @@ namespace nUAnCE
 
 			Log("Connecting socket");
 
-			edfSocket.Listener += new EDFSocket.EDFListener(this.GotEDFData); //probably should do this elsewhere
-			edfSocket.SocketBarfHandler += new EDFSocket.OnSocketBarfHandler(edfSocket_SocketBarfHandler);
 			ourUserid = ConfigData.username;
 
 			try
@@ -467,6 +466,8 @@ namespace nUAnCE
 		private void Init()
 		{
 			this.Menu = MakeMenu();
+			edfSocket.Listener += new EDFSocket.EDFListener(this.GotEDFData);
+			edfSocket.SocketBarfHandler += new EDFSocket.OnSocketBarfHandler(edfSocket_SocketBarfHandler);
 		
 			tabLog = new LogTab();
 			tabUsers = new UsersTab();

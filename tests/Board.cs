@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using EDF;
+using nUAnCE;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace nUAnCE.Tests
+{
+	/// <summary>
+	/// The stand-in server in its own process on a free loopback port, and the program on a UI
+	/// thread of its own, driven the way a user would through its forms and dialogs.
+	/// </summary>
+	public class Board : IDisposable
+	{
+		public static readonly string ConfigFile = Path.Combine(Path.GetDirectoryName(typeof(formMain).Assembly.Location), "nUAnCE.cfg");
+
+		public readonly int Port;
+		public formMain Main;
+		private readonly Process server;
+		private Thread ui;
+
+		public Board()
+		{
+			File.Delete(ConfigFile);
+			Random random = new Random();
+			do
+				Port = random.Next(20000, 32000);
+			while (!PortIsFree(Port));
+
+			ProcessStartInfo info = new ProcessStartInfo("mono", "EDFServer.exe " + Port
+				+ " --user alice:secret --user bob:secret --user carol:secret --folder general --folder chat");
+			info.WorkingDirectory = Path.GetDirectoryName(typeof(Board).Assembly.Location);
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			server = Process.Start(info);
+			server.StandardOutput.ReadLine();	// it is listening
+		}
+
+		private static bool PortIsFree(int port)
+		{
+			try
+			{
+				TcpListener l = new TcpListener(IPAddress.Loopback, port);
+				l.Start();
+				l.Stop();
+				return true;
+			}
+			catch (SocketException)
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Starts the program; it opens the Connection Details dialog.
+		/// </summary>
+		public FormConnectionDetails Start()
+		{
+			formMain before = formMain.Instance();
+			ui = new Thread(() => Application.Run(new formMain()));
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.Start();
+			Assert.True(Until(() => formMain.Instance() != before && formMain.Instance().IsHandleCreated), "the program did not start");
+			Main = formMain.Instance();
+			return Dialog<FormConnectionDetails>();
+		}
+
+		/// <summary>
+		/// Starts the program and logs in through the Connection Details dialog.
+		/// </summary>
+		public void StartLoggedIn(string user)
+		{
+			Fill(Start(), user, "secret", false, false);
+			Assert.True(Until(() => Log().Contains("Folders loaded")), "no login: " + string.Join(" | ", Log()));
+		}
+
+		public void Fill(FormConnectionDetails dlg, string user, string password, bool force, bool shadow)
+		{
+			OnUI(() =>
+			{
+				Field<TextBox>(dlg, "textServer").Text = "127.0.0.1";
+				Field<TextBox>(dlg, "textPort").Text = Port.ToString();
+				Field<TextBox>(dlg, "textUser").Text = user;
+				Field<TextBox>(dlg, "textPassword").Text = password;
+				Field<CheckBox>(dlg, "checkForceLogin").Checked = force;
+				Field<CheckBox>(dlg, "checkShadowConnection").Checked = shadow;
+			});
+			Click(dlg, "buttonOK");
+		}
+
+		public bool Running
+		{
+			get { return ui.IsAlive; }
+		}
+
+		public void Dispose()
+		{
+			if (ui != null && ui.IsAlive)
+			{
+				Main.BeginInvoke(new MethodInvoker(() => { foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Close(); }));
+				ui.Join(10000);
+			}
+			server.Kill();
+			File.Delete(ConfigFile);
+		}
+
+		/// <summary>
+		/// Polls the condition on the UI thread until it holds, for ten seconds at most.
+		/// </summary>
+		public bool Until(Func<bool> condition)
+		{
+			for (int i = 0; i < 200; i++)
+			{
+				if (Main == null ? condition() : OnUI(condition))
+					return true;
+				Thread.Sleep(50);
+			}
+			return false;
+		}
+
+		public T OnUI<T>(Func<T> f)
+		{
+			return (T)Main.Invoke(f);
+		}
+
+		public void OnUI(Action a)
+		{
+			Main.Invoke(a);
+		}
+
+		/// <summary>
+		/// Clicks the button that the field holds, later, on the UI thread: a click that opens a
+		/// modal dialog only returns when the dialog closes.
+		/// </summary>
+		public void Click(object owner, string button)
+		{
+			Main.BeginInvoke(new MethodInvoker(Field<Button>(owner, button).PerformClick));
+		}
+
+		public void Menu(params string[] path)
+		{
+			Main.BeginInvoke(new MethodInvoker(() =>
+			{
+				System.Windows.Forms.Menu.MenuItemCollection items = Main.Menu.MenuItems;
+				MenuItem item = null;
+				foreach (string name in path)
+				{
+					item = items.Cast<MenuItem>().First(m => m.Text == name);
+					items = item.MenuItems;
+				}
+				item.PerformClick();
+			}));
+		}
+
+		public T Dialog<T>() where T : Form
+		{
+			T form = null;
+			Assert.True(Until(() => (form = Application.OpenForms.OfType<T>().LastOrDefault()) != null && form.Visible), typeof(T).Name + " did not open");
+			return form;
+		}
+
+		/// <summary>
+		/// Waits for a message box, presses one of its buttons and returns its caption and text.
+		/// </summary>
+		public string MessageBox(string button)
+		{
+			Form box = null;
+			Assert.True(Until(() => (box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null && box.Visible), "no message box");
+			string text = OnUI(() => box.Text + ": " + box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+			Main.BeginInvoke(new MethodInvoker(() => box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick()));
+			Assert.True(Until(() => !box.Visible), "the message box stayed open");
+			return text;
+		}
+
+		public string[] Log()
+		{
+			return OnUI(() => Main.tabLog.listBoxLog.Items.Cast<string>().ToArray());
+		}
+
+		public static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+		}
+
+		/// <summary>
+		/// The rows of a list view, its cells joined with '|'
+		/// </summary>
+		public string[] Rows(object owner, string list)
+		{
+			return OnUI(() => Field<ListView>(owner, list).Items.Cast<ListViewItem>()
+				.Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text))).ToArray());
+		}
+	}
+
+	/// <summary>
+	/// Another user of the board, on the program's own EDFSocket
+	/// </summary>
+	public class Peer : IDisposable
+	{
+		public readonly BlockingCollection<EDFNode> Nodes = new BlockingCollection<EDFNode>();
+		private readonly EDFSocket socket = new EDFSocket();
+
+		public Peer(Board board, string user)
+		{
+			socket.Listener += (sender, node) => Nodes.Add(node);
+			socket.Connect("127.0.0.1", (short)board.Port);
+			EDFNode login = new EDFNode();
+			login.AddChild("name", user);
+			login.AddChild("password", "secret");
+			Assert.Equal("user_login", Request("user_login", login).val);
+		}
+
+		public EDFNode Request(string name, EDFNode node)
+		{
+			socket.SendRequest(name, node);
+			return Next("reply");
+		}
+
+		/// <summary>
+		/// The next node of that name (reply or announcement), passing over others
+		/// </summary>
+		public EDFNode Next(string name)
+		{
+			EDFNode node;
+			while (Nodes.TryTake(out node, 10000))
+			{
+				if (node.name == name)
+					return node;
+			}
+			throw new TimeoutException("no " + name);
+		}
+
+		public int Post(string folder, string subject, string text)
+		{
+			EDFNode node = new EDFNode();
+			node.AddChild("foldername", folder);
+			node.AddChild("subject", subject);
+			node.AddChild("text", text);
+			return int.Parse(Request("message_add", node).GetOnlyChildValue("messageid"));
+		}
+
+		public void Dispose()
+		{
+			socket.Stop();
+		}
+	}
+}
