@@ -28,6 +28,7 @@ namespace nUAnCE.Tests
 		public formMain Main;
 		private readonly Process server;
 		private Thread ui;
+		private readonly ManualResetEvent loaded = new ManualResetEvent(false);
 
 		public Board()
 		{
@@ -67,8 +68,16 @@ namespace nUAnCE.Tests
 		public FormConnectionDetails Start()
 		{
 			formMain before = formMain.Instance();
-			ui = new Thread(() => Application.Run(new formMain()));
+			Main = null;
+			loaded.Reset();
+			ui = new Thread(() =>
+			{
+				formMain program = new formMain();
+				program.Load += delegate { loaded.Set(); };
+				Application.Run(program);
+			});
 			ui.SetApartmentState(ApartmentState.STA);
+			ui.IsBackground = true;
 			ui.Start();
 			Assert.True(Until(() => formMain.Instance() != before && formMain.Instance().IsHandleCreated), "the program did not start");
 			Main = formMain.Instance();
@@ -98,16 +107,35 @@ namespace nUAnCE.Tests
 			Click(dlg, "buttonOK");
 		}
 
+		/// <summary>
+		/// Waits until the main form has loaded, past its Connection Details dialog.
+		/// </summary>
+		public void WaitLoaded()
+		{
+			Assert.True(loaded.WaitOne(10000), "the main form did not load");
+		}
+
 		public bool Running
 		{
 			get { return ui.IsAlive; }
 		}
 
+		/// <summary>
+		/// Waits for the program to end, for ten seconds at most.
+		/// </summary>
+		public bool Exited()
+		{
+			return ui.Join(10000);
+		}
+
 		public void Dispose()
 		{
-			if (ui != null && ui.IsAlive)
+			if (ui != null && ui.IsAlive && Main.IsHandleCreated)
 			{
-				Main.BeginInvoke(new MethodInvoker(() => { foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Close(); }));
+				// The dialogs first: the main form may still be loading under one of them.
+				OnUI(() => { foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToArray()) if (f != Main) f.Close(); });
+				loaded.WaitOne(10000);
+				Main.BeginInvoke(new MethodInvoker(Main.Close));
 				ui.Join(10000);
 			}
 			server.Kill();
@@ -227,14 +255,14 @@ namespace nUAnCE.Tests
 		}
 
 		/// <summary>
-		/// The next node of that name (reply or announcement), passing over others
+		/// The next node of that name (reply or announcement) or value, passing over others
 		/// </summary>
 		public EDFNode Next(string name)
 		{
 			EDFNode node;
 			while (Nodes.TryTake(out node, 10000))
 			{
-				if (node.name == name)
+				if (node.name == name || node.val == name)
 					return node;
 			}
 			throw new TimeoutException("no " + name);

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.IO;
+using System.Text;
 
 namespace EDF
 {
@@ -11,6 +13,21 @@ namespace EDF
 	public class EDFParser
 	{
 		private string buffer = "";
+		private Decoder decoder = Encoding.UTF8.GetDecoder();
+		private byte[] bytes = new byte[4096];
+		private char[] chars = new char[4097];
+
+		/// <summary>
+		/// Reads what the stream has next as UTF-8 and returns the nodes now complete, or null when
+		/// the stream has ended.
+		/// </summary>
+		public ArrayList Read(Stream stream)
+		{
+			int n = stream.Read(bytes, 0, bytes.Length);
+			if (n == 0)
+				return null;
+			return Read(new string(chars, 0, decoder.GetChars(bytes, 0, n, chars, 0)));
+		}
 
 		/// <summary>
 		/// Adds the text and returns every top-level node now complete, in order. Throws

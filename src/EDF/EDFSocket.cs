@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -101,18 +102,13 @@ namespace EDF
 		{
 			TcpClient c = (TcpClient)o;
 			EDFParser parser = new EDFParser();
-			Decoder decoder = Encoding.UTF8.GetDecoder();
-			byte[] bytes = new byte[4096];
-			char[] chars = new char[bytes.Length + 1];
 			string error = "The server closed the connection";
 			try
 			{
-				NetworkStream s = c.GetStream();
-				int n;
-				while ((n = s.Read(bytes, 0, bytes.Length)) > 0)
+				ArrayList nodes;
+				while ((nodes = parser.Read(c.GetStream())) != null)
 				{
-					int m = decoder.GetChars(bytes, 0, n, chars, 0);
-					foreach (EDFNode node in parser.Read(new string(chars, 0, m)))
+					foreach (EDFNode node in nodes)
 					{
 						if (c != client)
 							return;

@@ -104,16 +104,12 @@ namespace EDFServer
 		{
 			Session s = (Session)o;
 			EDFParser parser = new EDFParser();
-			Decoder decoder = Encoding.UTF8.GetDecoder();
-			byte[] bytes = new byte[4096];
-			char[] chars = new char[bytes.Length + 1];
 			try
 			{
-				int n;
-				while ((n = s.client.GetStream().Read(bytes, 0, bytes.Length)) > 0)
+				ArrayList requests;
+				while ((requests = parser.Read(s.client.GetStream())) != null)
 				{
-					int m = decoder.GetChars(bytes, 0, n, chars, 0);
-					foreach (EDFNode request in parser.Read(new string(chars, 0, m)))
+					foreach (EDFNode request in requests)
 					{
 						lock (state)
 						{
