@@ -27,8 +27,10 @@ namespace nUAnCE.Tests
 		public readonly int Port;
 		public formMain Main;
 		private readonly Process server;
-		private Thread ui;
+		private static readonly BlockingCollection<Board> starts = new BlockingCollection<Board>();
+		private static Thread ui;
 		private readonly ManualResetEvent loaded = new ManualResetEvent(false);
+		private readonly ManualResetEvent exited = new ManualResetEvent(true);
 
 		public Board()
 		{
@@ -63,25 +65,37 @@ namespace nUAnCE.Tests
 		}
 
 		/// <summary>
-		/// Starts the program; it opens the Connection Details dialog.
+		/// Starts the program; it opens the Connection Details dialog. Every start runs on one
+		/// UI thread, as Mono's forms keep state of their own per thread.
 		/// </summary>
 		public FormConnectionDetails Start()
 		{
+			lock (starts)
+			{
+				if (ui == null)
+				{
+					ui = new Thread(() => { foreach (Board board in starts.GetConsumingEnumerable()) board.Run(); });
+					ui.SetApartmentState(ApartmentState.STA);
+					ui.IsBackground = true;
+					ui.Start();
+				}
+			}
 			formMain before = formMain.Instance();
 			Main = null;
 			loaded.Reset();
-			ui = new Thread(() =>
-			{
-				formMain program = new formMain();
-				program.Load += delegate { loaded.Set(); };
-				Application.Run(program);
-			});
-			ui.SetApartmentState(ApartmentState.STA);
-			ui.IsBackground = true;
-			ui.Start();
+			exited.Reset();
+			starts.Add(this);
 			Assert.True(Until(() => formMain.Instance() != before && formMain.Instance().IsHandleCreated), "the program did not start");
 			Main = formMain.Instance();
 			return Dialog<FormConnectionDetails>();
+		}
+
+		private void Run()
+		{
+			formMain program = new formMain();
+			program.Load += delegate { loaded.Set(); };
+			Application.Run(program);
+			exited.Set();
 		}
 
 		/// <summary>
@@ -117,7 +131,7 @@ namespace nUAnCE.Tests
 
 		public bool Running
 		{
-			get { return ui.IsAlive; }
+			get { return !exited.WaitOne(0); }
 		}
 
 		/// <summary>
@@ -125,18 +139,18 @@ namespace nUAnCE.Tests
 		/// </summary>
 		public bool Exited()
 		{
-			return ui.Join(10000);
+			return exited.WaitOne(10000);
 		}
 
 		public void Dispose()
 		{
-			if (ui != null && ui.IsAlive && Main.IsHandleCreated)
+			if (Running && Main.IsHandleCreated)
 			{
 				// The dialogs first: the main form may still be loading under one of them.
 				OnUI(() => { foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToArray()) if (f != Main) f.Close(); });
 				loaded.WaitOne(10000);
 				Main.BeginInvoke(new MethodInvoker(Main.Close));
-				ui.Join(10000);
+				Exited();
 			}
 			server.Kill();
 			File.Delete(ConfigFile);
@@ -188,6 +202,21 @@ namespace nUAnCE.Tests
 				}
 				item.PerformClick();
 			}));
+		}
+
+		/// <summary>
+		/// Shows the tab, selects a row of its list view and activates it, as a double click does
+		/// </summary>
+		public void Activate(TabPage owner, string list, int row)
+		{
+			OnUI(() =>
+			{
+				Main.tabControl.SelectedTab = owner;
+				ListView l = Field<ListView>(owner, list);
+				l.SelectedItems.Clear();
+				l.Items[row].Selected = true;
+				typeof(ListView).GetMethod("OnItemActivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(l, new object[] { EventArgs.Empty });
+			});
 		}
 
 		public T Dialog<T>() where T : Form
@@ -268,12 +297,14 @@ namespace nUAnCE.Tests
 			throw new TimeoutException("no " + name);
 		}
 
-		public int Post(string folder, string subject, string text)
+		public int Post(string folder, string subject, string text, int replyid = 0)
 		{
 			EDFNode node = new EDFNode();
 			node.AddChild("foldername", folder);
 			node.AddChild("subject", subject);
 			node.AddChild("text", text);
+			if (replyid != 0)
+				node.AddChildNumber("replyid", replyid);
 			return int.Parse(Request("message_add", node).GetOnlyChildValue("messageid"));
 		}
 
