@@ -93,7 +93,7 @@ namespace nUAnCE.Tests
 		private void Run()
 		{
 			formMain program = new formMain();
-			program.Load += delegate { loaded.Set(); };
+			program.Shown += delegate { loaded.Set(); };
 			Application.Run(program);
 			exited.Set();
 		}
@@ -144,13 +144,18 @@ namespace nUAnCE.Tests
 
 		public void Dispose()
 		{
-			if (Running && Main.IsHandleCreated)
+			// Closes the dialogs, then the main form once it has shown, until the program ends.
+			for (int i = 0; i < 100 && Running && Main.IsHandleCreated; i++)
 			{
-				// The dialogs first: the main form may still be loading under one of them.
-				OnUI(() => { foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToArray()) if (f != Main) f.Close(); });
-				loaded.WaitOne(10000);
-				Main.BeginInvoke(new MethodInvoker(Main.Close));
-				Exited();
+				Main.BeginInvoke(new MethodInvoker(() =>
+				{
+					Form[] dialogs = Application.OpenForms.Cast<Form>().Where(f => f != Main && f.Visible).Reverse().ToArray();
+					foreach (Form f in dialogs)
+						f.Close();
+					if (dialogs.Length == 0 && loaded.WaitOne(0))
+						Main.Close();
+				}));
+				exited.WaitOne(100);
 			}
 			server.Kill();
 			File.Delete(ConfigFile);

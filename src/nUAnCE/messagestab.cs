@@ -111,7 +111,7 @@ namespace nUAnCE
 				// A new message is added as unread, but the folder counter is not updated here.
 				item.ImageIndex = 6;
 				item.Text = id;
-				item.SubItems.Add(subject);
+				item.SubItems.Add(StringHelpers.DecodeQuotes(subject));
 				listMessages.Items.Add(item);
 			}
 		}
@@ -129,7 +129,7 @@ namespace nUAnCE
 				EDFNode node=(EDFNode)children[i];
 
 				string id = node.val;
-				string subject = node.GetOnlyChildValue("subject");
+				string subject = StringHelpers.DecodeQuotes(node.GetOnlyChildValue("subject"));
 				string read = node.GetOnlyChildValue("read");
 				EDFNode fromNode = node.GetOnlyChild("replyto");
 
