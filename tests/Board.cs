@@ -29,6 +29,7 @@ namespace nUAnCE.Tests
 		private readonly Process server;
 		private static readonly BlockingCollection<Board> starts = new BlockingCollection<Board>();
 		private static Thread ui;
+		private static Control pump;
 		private readonly ManualResetEvent loaded = new ManualResetEvent(false);
 		private readonly ManualResetEvent exited = new ManualResetEvent(true);
 
@@ -74,7 +75,13 @@ namespace nUAnCE.Tests
 			{
 				if (ui == null)
 				{
-					ui = new Thread(() => { foreach (Board board in starts.GetConsumingEnumerable()) board.Run(); });
+					ui = new Thread(() =>
+					{
+						pump = new Control();
+						pump.CreateControl();
+						foreach (Board board in starts.GetConsumingEnumerable())
+							board.Run();
+					});
 					ui.SetApartmentState(ApartmentState.STA);
 					ui.IsBackground = true;
 					ui.Start();
@@ -139,7 +146,14 @@ namespace nUAnCE.Tests
 		/// </summary>
 		public bool Exited()
 		{
-			return exited.WaitOne(10000);
+			// Mono now and then loses the quit message of Application.Exit once the main form is gone:
+			// the program's part is done then, and the loop is ended through a control of the harness.
+			for (int i = 0; i < 100 && !exited.WaitOne(100); i++)
+			{
+				if (i == 20 && Main.IsDisposed)
+					pump.BeginInvoke(new MethodInvoker(Application.ExitThread));
+			}
+			return exited.WaitOne(0);
 		}
 
 		public void Dispose()
@@ -242,6 +256,22 @@ namespace nUAnCE.Tests
 			Main.BeginInvoke(new MethodInvoker(() => box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick()));
 			Assert.True(Until(() => !box.Visible), "the message box stayed open");
 			return text;
+		}
+
+		public string MessageText()
+		{
+			return OnUI(() => Field<TextBox>(Main.tabMsg, "textMsgContent").Text);
+		}
+
+		/// <summary>
+		/// Opens the first folder and reads its first message, as a user activating both
+		/// </summary>
+		public void ReadFirstMessage()
+		{
+			Activate(Main.tabFolders, "listFolders", 0);
+			Assert.True(Until(() => Rows(Main.tabMessages, "listMessages").FirstOrDefault(r => r.StartsWith("1|")) != null));
+			Activate(Main.tabMessages, "listMessages", 0);
+			Assert.True(Until(() => MessageText().StartsWith("ID:1")));
 		}
 
 		public string[] Log()

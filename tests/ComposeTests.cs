@@ -13,11 +13,6 @@ namespace nUAnCE.Tests
 			return post;
 		}
 
-		private static string MessageText(Board board)
-		{
-			return board.OnUI(() => Board.Field<TextBox>(board.Main.tabMsg, "textMsgContent").Text);
-		}
-
 		[Fact]
 		public void NewMessageIsPostedListedAndAnnounced()
 		{
@@ -44,8 +39,8 @@ namespace nUAnCE.Tests
 				board.Activate(board.Main.tabFolders, "listFolders", 1);
 				Assert.True(board.Until(() => board.Rows(board.Main.tabMessages, "listMessages").SequenceEqual(new[] { "1|say \"hi\"" })));
 				board.Activate(board.Main.tabMessages, "listMessages", 0);
-				Assert.True(board.Until(() => MessageText(board).StartsWith("ID:1")));
-				Assert.Contains("Subject:say \"hi\"\r\ntwo\r\nlines\r\n", MessageText(board));
+				Assert.True(board.Until(() => board.MessageText().StartsWith("ID:1")));
+				Assert.Contains("Subject:say \"hi\"\r\ntwo\r\nlines\r\n", board.MessageText());
 			}
 		}
 
@@ -57,10 +52,7 @@ namespace nUAnCE.Tests
 			{
 				bob.Post("general", "one", "first");
 				board.StartLoggedIn("alice");
-				board.Activate(board.Main.tabFolders, "listFolders", 0);
-				Assert.True(board.Until(() => board.Rows(board.Main.tabMessages, "listMessages").Length == 1));
-				board.Activate(board.Main.tabMessages, "listMessages", 0);
-				Assert.True(board.Until(() => MessageText(board).StartsWith("ID:1")));
+				board.ReadFirstMessage();
 
 				board.Click(board.Main.tabMsg, "buttonReply");
 				ComposeTab post = NewPost(board);
@@ -70,10 +62,10 @@ namespace nUAnCE.Tests
 				Assert.True(board.Until(() => board.Log().Contains("Message added : 2")));
 
 				board.OnUI(() => board.Main.tabMsg.GoToMessage("2"));
-				Assert.True(board.Until(() => MessageText(board).Contains("In reply to : 1 (bob)")));
-				Assert.Contains("To:bob", MessageText(board));
+				Assert.True(board.Until(() => board.MessageText().Contains("In reply to : 1 (bob)")));
+				Assert.Contains("To:bob", board.MessageText());
 				board.OnUI(() => board.Main.tabMsg.GoToMessage("1"));
-				Assert.True(board.Until(() => MessageText(board).Contains("Replied by : 2 (alice)")));
+				Assert.True(board.Until(() => board.MessageText().Contains("Replied by : 2 (alice)")));
 			}
 		}
 

@@ -17,11 +17,6 @@ namespace nUAnCE.Tests
 			return board.Rows(board.Main.tabMessages, "listMessages");
 		}
 
-		private static string MessageText(Board board)
-		{
-			return board.OnUI(() => Board.Field<TextBox>(board.Main.tabMsg, "textMsgContent").Text);
-		}
-
 		[Fact]
 		public void FoldersShowUnreadCountsAndListTheirMessages()
 		{
@@ -84,19 +79,17 @@ namespace nUAnCE.Tests
 				bob.Request("message_edit", edit);
 
 				board.StartLoggedIn("alice");
-				board.Activate(board.Main.tabFolders, "listFolders", 0);
-				Assert.True(board.Until(() => Messages(board).Length == 2));
-				board.Activate(board.Main.tabMessages, "listMessages", 0);
-				Assert.True(board.Until(() => MessageText(board).Contains("Replied by")));
+				board.ReadFirstMessage();
+				Assert.True(board.Until(() => board.MessageText().Contains("Replied by")));
 				Assert.Equal("ID:1  NumReplies:1\r\nFrom:bob\r\nTo:\r\nFolder:general\r\nSubject:one\r\nline 1\r\nline 2\r\n"
-					+ "Note from bob\r\na note\r\nReplied by : 2 (bob)\r\n", MessageText(board));
+					+ "Note from bob\r\na note\r\nReplied by : 2 (bob)\r\n", board.MessageText());
 				Assert.True(board.OnUI(() => board.Main.tabControl.SelectedTab == board.Main.tabMsg));
 				Assert.True(board.Until(() => Folders(board)[0] == "general|1|1"));
 
 				// Go on a selected message number
-				board.OnUI(() => Board.Field<TextBox>(board.Main.tabMsg, "textMsgContent").Select(MessageText(board).IndexOf("2 (bob)"), 1));
+				board.OnUI(() => Board.Field<TextBox>(board.Main.tabMsg, "textMsgContent").Select(board.MessageText().IndexOf("2 (bob)"), 1));
 				board.Click(board.Main.tabMsg, "buttonUseSelection");
-				Assert.True(board.Until(() => MessageText(board).StartsWith("ID:2") && MessageText(board).Contains("In reply to : 1 (bob)")));
+				Assert.True(board.Until(() => board.MessageText().StartsWith("ID:2") && board.MessageText().Contains("In reply to : 1 (bob)")));
 				Assert.True(board.Until(() => Folders(board)[0] == "general|0|1"));
 			}
 		}
@@ -114,12 +107,12 @@ namespace nUAnCE.Tests
 				board.Menu("Next Unread");
 				Assert.True(board.Until(() => board.Main.tabMessages.labelFolderName.Text == "general" && Messages(board).SequenceEqual(new[] { "1|g" })));
 				board.Menu("Next Unread");
-				Assert.True(board.Until(() => MessageText(board).StartsWith("ID:1") && Folders(board)[0] == "general|0|1"));
+				Assert.True(board.Until(() => board.MessageText().StartsWith("ID:1") && Folders(board)[0] == "general|0|1"));
 				board.Menu("Next Unread");
 				Assert.True(board.Until(() => board.Main.tabMessages.labelFolderName.Text == "chat" && Messages(board).SequenceEqual(new[] { "2|c" })));
-				Assert.Equal("(no message)", MessageText(board));
+				Assert.Equal("(no message)", board.MessageText());
 				board.Menu("Next Unread");
-				Assert.True(board.Until(() => MessageText(board).StartsWith("ID:2") && Folders(board)[1] == "chat|0|2"));
+				Assert.True(board.Until(() => board.MessageText().StartsWith("ID:2") && Folders(board)[1] == "chat|0|2"));
 				board.Menu("Next Unread");
 				Assert.True(board.Until(() => board.Main.tabControl.SelectedTab == board.Main.tabLog));
 				Assert.Equal("(no folder)", board.OnUI(() => board.Main.tabMessages.labelFolderName.Text));
