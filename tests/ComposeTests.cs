@@ -30,6 +30,7 @@ namespace nUAnCE.Tests
 				{
 					post.textSubject.Text = "say \"hi\"";
 					post.textBody.Text = "two\r\nlines";
+					post.textBody.Focus();
 				});
 				board.Click(post, "buttonSend");
 				Assert.True(board.Until(() => !board.Main.tabControl.TabPages.Contains(post)));

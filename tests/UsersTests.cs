@@ -117,6 +117,7 @@ namespace nUAnCE.Tests
 				board.Click(tab, "buttonSend");
 				Assert.True(board.Until(() => tab.textHistory.Text.StartsWith("*Pager error\r\n*user_not_on\r\nYou : later\r\n")));
 
+				board.OnUI(() => tab.textEdit.Focus());
 				board.Click(tab, "buttonClose");
 				Assert.True(board.Until(() => !board.Main.tabControl.TabPages.Contains(tab) && board.Main.userTabs.Count == 0));
 			}

@@ -131,6 +131,8 @@ namespace nUAnCE
 			formMain.Instance().RemoveFontChangeControl(textTo);
 			formMain.Instance().RemoveFontChangeControl(textSubject);
 			formMain.Instance().RemoveFontChangeControl(textBody);
+			// Mono's tab control fails when the selected tab is removed while it has the focus.
+			formMain.Instance().ShowTab(formMain.Instance().tabMessages);
 			formMain.Instance().tabControl.TabPages.Remove(this);
 		}
 	}

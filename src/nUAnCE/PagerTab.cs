@@ -137,6 +137,7 @@ namespace nUAnCE
 			formMain p = (formMain) Parent.Parent; // should be a ref to the tabbed area !!
 
 			int i = p.tabControl.TabPages.IndexOf(this);
+			p.ShowTab(p.tabUsers);	// Mono's tab control fails when the selected tab is removed while it has the focus
 			p.tabControl.TabPages.RemoveAt(i);
 			// The user tab table is keyed by the caption, so Text must not change after Init or
 			// this removal misses.
