@@ -258,9 +258,14 @@ namespace nUAnCE.Tests
 			return text;
 		}
 
+		public TextBox MessageTextBox()
+		{
+			return Field<TextBox>(Main.tabMsg, "textMsgContent");
+		}
+
 		public string MessageText()
 		{
-			return OnUI(() => Field<TextBox>(Main.tabMsg, "textMsgContent").Text);
+			return OnUI(() => MessageTextBox().Text);
 		}
 
 		/// <summary>

@@ -87,7 +87,7 @@ namespace nUAnCE.Tests
 				Assert.True(board.Until(() => Folders(board)[0] == "general|1|1"));
 
 				// Go on a selected message number
-				board.OnUI(() => Board.Field<TextBox>(board.Main.tabMsg, "textMsgContent").Select(board.MessageText().IndexOf("2 (bob)"), 1));
+				board.OnUI(() => board.MessageTextBox().Select(board.MessageText().IndexOf("2 (bob)"), 1));
 				board.Click(board.Main.tabMsg, "buttonUseSelection");
 				Assert.True(board.Until(() => board.MessageText().StartsWith("ID:2") && board.MessageText().Contains("In reply to : 1 (bob)")));
 				Assert.True(board.Until(() => Folders(board)[0] == "general|0|1"));

@@ -7,11 +7,6 @@ namespace nUAnCE.Tests
 {
 	public class ToolsTests
 	{
-		private static TextBox MessageBox(Board board)
-		{
-			return Board.Field<TextBox>(board.Main.tabMsg, "textMsgContent");
-		}
-
 		[Fact]
 		public void NoteIsAddedAndCancelSendsNothing()
 		{
@@ -37,7 +32,7 @@ namespace nUAnCE.Tests
 				Assert.Equal(1, board.Log().Count(l => l == "Adding note"));
 
 				board.OnUI(() => board.Main.tabMsg.GoToMessage("1"));
-				Assert.True(board.Until(() => MessageBox(board).Text.Contains("first\r\nNote from alice\r\nnice\r\n")));
+				Assert.True(board.Until(() => board.MessageText().Contains("first\r\nNote from alice\r\nnice\r\n")));
 			}
 		}
 
@@ -51,7 +46,7 @@ namespace nUAnCE.Tests
 				FontChooser dlg = board.Dialog<FontChooser>();
 				board.OnUI(() => Board.Field<NumericUpDown>(dlg, "updownFontSize").Value = 12);
 				board.Click(dlg, "buttoOK");
-				Assert.True(board.Until(() => new Control[] { board.Main.tabLog.listBoxLog, MessageBox(board),
+				Assert.True(board.Until(() => new Control[] { board.Main.tabLog.listBoxLog, board.MessageTextBox(),
 					Board.Field<ListView>(board.Main.tabUsers, "listUsers"), Board.Field<ListView>(board.Main.tabFolders, "listFolders"),
 					Board.Field<ListView>(board.Main.tabMessages, "listMessages") }.All(c => c.Font.Size == 12)));
 			}
@@ -100,7 +95,7 @@ namespace nUAnCE.Tests
 				bob.Post("general", "one", "hello world");
 				board.StartLoggedIn("alice");
 				board.ReadFirstMessage();
-				board.OnUI(() => MessageBox(board).Select(MessageBox(board).Text.IndexOf("hello"), 5));
+				board.OnUI(() => board.MessageTextBox().Select(board.MessageTextBox().Text.IndexOf("hello"), 5));
 				board.Menu("Edit", "Copy");
 
 				board.Activate(board.Main.tabUsers, "listUsers", 1);
