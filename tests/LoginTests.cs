@@ -96,6 +96,17 @@ namespace nUAnCE.Tests
 				}
 				Assert.StartsWith("Network problems: ", board.MessageBox("OK"));
 				Assert.True(board.Until(() => !board.Main.bLoggedIn));
+
+				// A request sent while disconnected gets no reply; the next login's reply is still its own.
+				board.Menu("Edit", "Status (doesn't work!)");
+				FormStatusMessage dlg = board.Dialog<FormStatusMessage>();
+				board.Click(dlg, "buttonSetStatus");
+				Assert.Equal("Network problems: Not connected", board.MessageBox("OK"));
+				board.OnUI(() => dlg.Close());
+				board.Menu("File", "Connect");
+				board.Fill(board.Dialog<FormConnectionDetails>(), "alice", "secret", false, false);
+				Assert.True(board.Until(() => board.Log().Count(l => l == "Folders loaded") == 2));
+				Assert.True(board.OnUI(() => board.Main.bLoggedIn));
 			}
 		}
 

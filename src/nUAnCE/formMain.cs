@@ -210,6 +210,9 @@ namespace nUAnCE
 			Log("Connecting socket");
 
 			ourUserid = ConfigData.username;
+			// Requests sent while disconnected, or still waiting when the last connection dropped,
+			// never get a reply. Their handlers would take this connection's replies, so drop them.
+			incomingResponseFunctions.Clear();
 
 			try
 			{
