@@ -254,7 +254,9 @@ namespace nUAnCE.Tests
 			Assert.True(Until(() => (box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null && box.Visible), "no message box");
 			string text = OnUI(() => box.Text + ": " + box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
 			Main.BeginInvoke(new MethodInvoker(() => box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick()));
-			Assert.True(Until(() => !box.Visible), "the message box stayed open");
+			// Its handle goes only once its modal loop has ended, so the code that showed it runs on before
+			// the next step is posted. Read from this thread, as that code may close the program.
+			Assert.True(SpinWait.SpinUntil(() => !box.IsHandleCreated, 10000), "the message box stayed open");
 			return text;
 		}
 
