@@ -37,8 +37,9 @@ namespace nUAnCE.Tests
 		{
 			File.Delete(ConfigFile);
 			Random random = new Random();
+			// Above 32767, so a port that a short would not hold; below the usual ephemeral range.
 			do
-				Port = random.Next(20000, 32000);
+				Port = random.Next(61000, 65000);
 			while (!PortIsFree(Port));
 
 			ProcessStartInfo info = new ProcessStartInfo("mono", "EDFServer.exe " + Port
@@ -312,7 +313,7 @@ namespace nUAnCE.Tests
 		public Peer(Board board, string user)
 		{
 			socket.Listener += (sender, node) => Nodes.Add(node);
-			socket.Connect("127.0.0.1", (short)board.Port);
+			socket.Connect("127.0.0.1", board.Port);
 			EDFNode login = new EDFNode();
 			login.AddChild("name", user);
 			login.AddChild("password", "secret");

@@ -33,6 +33,12 @@ namespace nUAnCE.Tests
 				Assert.Equal(": You must provide a server, port number, username and password.", board.MessageBox("OK"));
 				Assert.True(board.OnUI(() => dlg.Visible));
 
+				ConfigData.server = "";
+				board.OnUI(() => { Board.Field<TextBox>(dlg, "textPassword").Text = "secret"; Board.Field<TextBox>(dlg, "textPort").Text = "x"; });
+				board.Click(dlg, "buttonOK");
+				Assert.Equal(": You must provide a server, port number, username and password.", board.MessageBox("OK"));
+				Assert.Equal("", ConfigData.server);
+
 				board.Click(dlg, "buttonCancel");
 				board.WaitLoaded();
 				Assert.False(board.OnUI(() => board.Main.bLoggedIn));

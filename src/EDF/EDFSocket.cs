@@ -32,7 +32,7 @@ namespace EDF
 		/// Drops any previous connection first. Throws SocketException when the server can't be
 		/// reached.
 		/// </summary>
-		public void Connect(string host, short port)
+		public void Connect(string host, int port)
 		{
 			Stop();
 			this.host = host;

@@ -11,7 +11,7 @@ namespace nUAnCE
 	public class ConfigData
 	{
 		public static string server = "server.example";
-		public static short port = 4040;
+		public static ushort port = 4040;
 		public static string username = "";
 		public static string password = "";
 		public static bool forceLogin = false;
@@ -36,7 +36,7 @@ namespace nUAnCE
 				switch (line.Substring(0, i))
 				{
 					case "server": server = value; break;
-					case "port": port = Convert.ToInt16(value); break;
+					case "port": port = Convert.ToUInt16(value); break;
 					case "username": username = value; break;
 					case "password": password = value; break;
 					case "forceLogin": forceLogin = bool.Parse(value); break;

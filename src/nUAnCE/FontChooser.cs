@@ -156,7 +156,11 @@ namespace nUAnCE
 			
 		private void UpdateText() 
 		{
+			Font oldFont = textExample.Font;
 			textExample.Font = MakeFont();
+			// The example's fonts are made here; the form's own font, shown while MakeFont fails, is not.
+			if ((oldFont != textExample.Font) && (oldFont != Font))
+				oldFont.Dispose();
         }
 
 

@@ -126,15 +126,17 @@ namespace nUAnCE
         /// </summary>
         public static string GetText(string OriginalMessage)
         {
-            FormAnnotation fa = new FormAnnotation();
-            fa.textBoxMessage.Text = OriginalMessage;
-
-            if((fa.ShowDialog() == DialogResult.OK) && (fa.textBoxAnnotation.Text != null))
+            using (FormAnnotation fa = new FormAnnotation())
             {
-                return fa.textBoxAnnotation.Text;
+                fa.textBoxMessage.Text = OriginalMessage;
+
+                if((fa.ShowDialog() == DialogResult.OK) && (fa.textBoxAnnotation.Text != null))
+                {
+                    return fa.textBoxAnnotation.Text;
+                }
+                else
+                    return "";
             }
-            else
-                return "";
         }
 
         private void FormAnnotation_Load(object sender, System.EventArgs e)

@@ -181,17 +181,19 @@ namespace nUAnCE
 		private void buttonOK_Click(object sender, System.EventArgs e)
 		{
 			//Make sure that one user has been given
-			bOK = true;
+			ushort port;
 
-            // All four fields are required. A blank one leaves the dialog open and ConfigData
-            // unchanged.
-            if ((textUser.Text == "") || (textPassword.Text == "") || (textPort.Text == "") || (textServer.Text == ""))
+            // All four fields are required, and the port is a number from 0 to 65535. A blank or
+            // wrong one leaves the dialog open and ConfigData unchanged.
+            if ((textUser.Text == "") || (textPassword.Text == "") || (textPort.Text == "") || (textServer.Text == "")
+                || !ushort.TryParse(textPort.Text, out port))
 			{
 				MessageBox.Show("You must provide a server, port number, username and password.");
 				return;
 			}
 			// Config is written only after validation and before closing.
 			PopulateConfigFromDialog();
+			bOK = true;
             this.Close();
 		}
 
@@ -217,10 +219,8 @@ namespace nUAnCE
 		private void PopulateConfigFromDialog()
 		{
 			ConfigData.server = textServer.Text;
-			// ToInt16 takes -32768 to 32767, e.g. "4040" gives 4040. Non-numeric text throws
-			// FormatException and larger values throw OverflowException, after server has already
-			// been assigned.
-			ConfigData.port = Convert.ToInt16(textPort.Text);
+			// buttonOK_Click has checked that the port fits in a ushort, e.g. "4040" gives 4040.
+			ConfigData.port = Convert.ToUInt16(textPort.Text);
 			ConfigData.username = textUser.Text;
 			ConfigData.password = textPassword.Text;
 			ConfigData.forceLogin = checkForceLogin.Checked;

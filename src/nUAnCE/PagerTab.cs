@@ -183,7 +183,7 @@ namespace nUAnCE
 		public void ReceiveText(string msg)
 		{
 			// Some servers use \n as newline, not \r\n
-			msg = msg.Replace("\n","\r\n");
+			msg = msg.Replace("\r\n","\n").Replace("\n","\r\n");
 
 			// Lines from the other user are labelled with the tab caption, that is, their user
 			// name.

@@ -216,9 +216,7 @@ namespace nUAnCE
 
 			try
 			{
-				// The port must fit in Int16 (at most 32767). A larger value makes Convert throw
-				// OverflowException, which this catch does not handle.
-				edfSocket.Connect(ConfigData.server, Convert.ToInt16(ConfigData.port));
+				edfSocket.Connect(ConfigData.server, ConfigData.port);
 			}
 			catch (System.Net.Sockets.SocketException ex) //surely should not be this object...?
 			{
