@@ -95,18 +95,18 @@ namespace nUAnCE.Tests
 				board.Click(tab, "buttonSend");
 				Assert.True(board.Until(() => tab.textHistory.Text == "*Not sending an empty page*\r\n"));
 
-				board.OnUI(() => tab.textEdit.Text = "hello");
+				board.OnUI(() => tab.textEdit.Text = "say \"hello\"");
 				Enter(board, tab);
 				EDFNode page = bob.Next("user_page");
-				Assert.Equal(new[] { "alice", "1", "hello" }, new[] { page.GetOnlyChildValue("fromname"), page.GetOnlyChildValue("fromid"), page.GetOnlyChildValue("text") });
-				Assert.True(board.Until(() => tab.textHistory.Text.StartsWith("You : hello\r\n") && tab.textEdit.Text == ""));
+				Assert.Equal(new[] { "alice", "1", "say \\\"hello\\\"" }, new[] { page.GetOnlyChildValue("fromname"), page.GetOnlyChildValue("fromid"), page.GetOnlyChildValue("text") });
+				Assert.True(board.Until(() => tab.textHistory.Text.StartsWith("You : say \"hello\"\r\n") && tab.textEdit.Text == ""));
 
 				EDFNode contact = new EDFNode();
 				contact.AddChild("toname", "alice");
-				contact.AddChild("text", "hi\nthere");
+				contact.AddChild("text", "hi \\\"you\\\"\nthere");
 				contact.AddChildNumber("toid", 1);
 				Assert.Equal("user_contact", bob.Request("user_contact", contact).val);
-				Assert.True(board.Until(() => tab.textHistory.Text.StartsWith("bob : hi\r\nthere\r\n")));
+				Assert.True(board.Until(() => tab.textHistory.Text.StartsWith("bob : hi \"you\"\r\nthere\r\n")));
 				Assert.Equal(1, board.OnUI(() => board.Main.userTabs.Count));
 
 				board.OnUI(() => Board.Field<CheckBox>(tab, "checkBoxCRSends").Checked = false);
@@ -156,11 +156,11 @@ namespace nUAnCE.Tests
 				board.StartLoggedIn("alice");
 				board.Menu("Edit", "Status (doesn't work!)");
 				FormStatusMessage dlg = board.Dialog<FormStatusMessage>();
-				board.OnUI(() => Board.Field<TextBox>(dlg, "textBoxStatus").Text = "in a meeting");
+				board.OnUI(() => Board.Field<TextBox>(dlg, "textBoxStatus").Text = "in a \"meeting\"");
 				board.Click(dlg, "buttonSetStatus");
 				Assert.Equal(": <reply=\"user_edit\"/>", board.MessageBox("OK"));
 				EDFNode status = bob.Next("user_status");
-				Assert.Equal(new[] { "alice", "2", "in a meeting" }, new[] { status.GetOnlyChildValue("username"), status.GetOnlyChildValue("status"), status.GetOnlyChildValue("statusmsg") });
+				Assert.Equal(new[] { "alice", "2", "in a \\\"meeting\\\"" }, new[] { status.GetOnlyChildValue("username"), status.GetOnlyChildValue("status"), status.GetOnlyChildValue("statusmsg") });
 			}
 		}
 	}

@@ -77,7 +77,7 @@ namespace nUAnCE
 		{
 			EDFNode node = new EDFNode();
 			EDFNode loginNode = node.AddChild("login", "");
-			loginNode.AddChild("statusmsg", textBoxStatus.Text);
+			loginNode.AddChild("statusmsg", StringHelpers.EncodeQuotes(textBoxStatus.Text));
 
 			// Depends on the main form singleton existing. The reply is dispatched by the main
 			// form's queue, not by this dialog.

@@ -163,7 +163,7 @@ namespace nUAnCE
 			EDF.EDFNode node = new EDF.EDFNode();
 			node.AddChild("toname", Text);
 			node.AddChild("contacttype", "0");	// force page through any settings
-			node.AddChild("text", pageText);
+			node.AddChild("text", StringHelpers.EncodeQuotes(pageText));
 			node.AddChildNumber("toid", toid);
 			
 			formMain fm = (formMain)Parent.Parent;

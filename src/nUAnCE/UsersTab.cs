@@ -161,7 +161,7 @@ namespace nUAnCE
 		public void UpdateUserItem(EDF.EDFNode node)
 		{
 			int			userid = int.Parse( node.GetOnlyChildValue("userid") );
-			string		desc = node.GetOnlyChildValue("statusmsg");
+			string		desc = StringHelpers.DecodeQuotes(node.GetOnlyChildValue("statusmsg") ?? "");
 			string		name = node.GetOnlyChildValue("username");
 			string		statusStr = node.GetOnlyChildValue("status");
 

@@ -525,7 +525,7 @@ namespace nUAnCE
 			string fromname = node.GetOnlyChild("fromname").val;
 			// int.Parse throws FormatException if fromid is not a plain integer.
 			int fromid = int.Parse(node.GetOnlyChild("fromid").val);
-			string text = node.GetOnlyChild("text").val;
+			string text = StringHelpers.DecodeQuotes(node.GetOnlyChild("text").val);
 
 			PagerTab page = PagerTabForUser(fromid, fromname);
 			page.ReceiveText(text);
