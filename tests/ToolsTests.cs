@@ -45,7 +45,7 @@ namespace nUAnCE.Tests
 				board.Menu("View", "Font");
 				FontChooser dlg = board.Dialog<FontChooser>();
 				board.OnUI(() => Board.Field<NumericUpDown>(dlg, "updownFontSize").Value = 12);
-				board.Click(dlg, "buttoOK");
+				board.Click(dlg, "buttonOK");
 				Assert.True(board.Until(() => new Control[] { board.Main.tabLog.listBoxLog, board.MessageTextBox(),
 					Board.Field<ListView>(board.Main.tabUsers, "listUsers"), Board.Field<ListView>(board.Main.tabFolders, "listFolders"),
 					Board.Field<ListView>(board.Main.tabMessages, "listMessages") }.All(c => c.Font.Size == 12)));

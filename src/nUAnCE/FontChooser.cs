@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace nUAnCE
 {
-    #region Class FontChaser
+    #region Class FontChooser
 	public class FontChooser : System.Windows.Forms.Form
 	{
         #region Data
@@ -13,7 +13,7 @@ namespace nUAnCE
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Label label2;
         private System.Windows.Forms.ComboBox comboFontFace;
-        private System.Windows.Forms.Button buttoOK;
+        private System.Windows.Forms.Button buttonOK;
 		
 
 		public Font  lastFont;			//Font chosen by user
@@ -50,7 +50,7 @@ namespace nUAnCE
 			this.updownFontSize = new System.Windows.Forms.NumericUpDown();
 			this.label1 = new System.Windows.Forms.Label();
 			this.label2 = new System.Windows.Forms.Label();
-			this.buttoOK = new System.Windows.Forms.Button();
+			this.buttonOK = new System.Windows.Forms.Button();
 			// 
 			// textExample
 			// 
@@ -88,17 +88,17 @@ namespace nUAnCE
 			this.label2.Size = new System.Drawing.Size(63, 22);
 			this.label2.Text = "Size:";
 			// 
-			// buttoOK
+			// buttonOK
 			// 
-			this.buttoOK.Location = new System.Drawing.Point(160, 123);
-			this.buttoOK.Size = new System.Drawing.Size(68, 21);
-			this.buttoOK.Text = "OK";
-			this.buttoOK.Click += new System.EventHandler(this.buttoOK_Click);
+			this.buttonOK.Location = new System.Drawing.Point(160, 123);
+			this.buttonOK.Size = new System.Drawing.Size(68, 21);
+			this.buttonOK.Text = "OK";
+			this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
 			// 
 			// FontChooser
 			// 
 			this.ClientSize = new System.Drawing.Size(240, 294);
-            this.Controls.Add(this.buttoOK);
+            this.Controls.Add(this.buttonOK);
             this.Controls.Add(this.label2);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.updownFontSize);
@@ -185,7 +185,7 @@ namespace nUAnCE
             lastFont = MakeFont();
 		}
 
-		private void buttoOK_Click(object sender, System.EventArgs e)
+		private void buttonOK_Click(object sender, System.EventArgs e)
 		{
 		    this.Close();	
 		}
