@@ -98,19 +98,19 @@ namespace nUAnCE
 		{
 			// Load message into controls.
 
-			EDFNode messsageNode = response.GetOnlyChild("message");
+			EDFNode messageNode = response.GetOnlyChild("message");
 			// These fields are kept for Reply and Note, which act on the last message loaded.
-			id = messsageNode.val;
-			from = messsageNode.GetOnlyChildValue("fromname");
-			fromid = messsageNode.GetOnlyChildValue("fromid");
-			subject = StringHelpers.DecodeQuotes(messsageNode.GetOnlyChildValue("subject"));
+			id = messageNode.val;
+			from = messageNode.GetOnlyChildValue("fromname");
+			fromid = messageNode.GetOnlyChildValue("fromid");
+			subject = StringHelpers.DecodeQuotes(messageNode.GetOnlyChildValue("subject"));
 			folder = response.GetOnlyChildValue("foldername"); 
 			folderid = response.GetOnlyChildValue("folderid");
 
-			string to = messsageNode.GetOnlyChildValue("toname");
+			string to = messageNode.GetOnlyChildValue("toname");
 			// Turns "\n" into "\r\n" so the multiline TextBox breaks lines.
-			string text = StringHelpers.DecodeQuotes(messsageNode.GetOnlyChildValue("text").Replace("\n", "\r\n"));
-			string numreplies = messsageNode.GetOnlyChildValue("numreplies");
+			string text = StringHelpers.DecodeQuotes(messageNode.GetOnlyChildValue("text").Replace("\n", "\r\n"));
+			string numreplies = messageNode.GetOnlyChildValue("numreplies");
 
 			String str = "";
 
@@ -122,7 +122,7 @@ namespace nUAnCE
 
 			str += text+"\r\n";
 
-			ArrayList attachmentNodes = messsageNode.GetChildren("attachment");
+			ArrayList attachmentNodes = messageNode.GetChildren("attachment");
 			for (int i=0;i<attachmentNodes.Count;i++)
 			{
 				EDFNode attachmentNode = (EDFNode)attachmentNodes[i];
@@ -143,7 +143,7 @@ namespace nUAnCE
 				}
 			}
 
-			ArrayList replyTos = messsageNode.GetChildren("replyto");
+			ArrayList replyTos = messageNode.GetChildren("replyto");
 			if (replyTos.Count > 0)
 			{
 				string replyToStr = "";
@@ -165,7 +165,7 @@ namespace nUAnCE
 				str += "In reply to : " + replyToStr + "\r\n";
 			}
 
-			ArrayList replyBys = messsageNode.GetChildren("replyby");
+			ArrayList replyBys = messageNode.GetChildren("replyby");
 			if (replyBys.Count > 0)
 			{
 				string replyByStr = "";
