@@ -12,12 +12,12 @@ namespace nUAnCE
 		private ListView listUsers;
 
 		// Various list view columns
-		private ColumnHeader columnHeader1;
+		private ColumnHeader columnName;
 		/// <summary>
 		/// Holds the numeric user id, which lookups and paging read back as sub-item 1.
 		/// </summary>
-		private ColumnHeader columnHeader2;
-        private ColumnHeader columnHeader4;
+		private ColumnHeader columnID;
+        private ColumnHeader columnLocation;
 
 		private ContextMenu UserContextMenu;
 		private MenuItem menuItemPage;
@@ -28,18 +28,18 @@ namespace nUAnCE
 			// how the Designer does this
 
 			// Column header sizes
-			columnHeader1 = new ColumnHeader();	// Name
-			columnHeader1.Text = "Name";
-			columnHeader1.Width = 100;
+			columnName = new ColumnHeader();	// Name
+			columnName.Text = "Name";
+			columnName.Width = 100;
 
-			columnHeader2 = new ColumnHeader();	// ID
-			columnHeader2.Text = "ID";
+			columnID = new ColumnHeader();	// ID
+			columnID.Text = "ID";
 			// Zero width hides the id column while keeping it as sub-item 1 for lookups.
-			columnHeader2.Width = 0;			// but we never show it
+			columnID.Width = 0;			// but we never show it
 
-            columnHeader4 = new ColumnHeader();
-            columnHeader4.Text = "Location";
-            columnHeader4.Width = 70;
+            columnLocation = new ColumnHeader();
+            columnLocation.Text = "Location";
+            columnLocation.Width = 70;
 
 			// User list context menu
 			UserContextMenu = new ContextMenu();
@@ -50,9 +50,9 @@ namespace nUAnCE
 
 			listUsers = new ListView();
 			Controls.Add(listUsers);
-			listUsers.Columns.Add(columnHeader1);
-			listUsers.Columns.Add(columnHeader2);
-            listUsers.Columns.Add(columnHeader4);
+			listUsers.Columns.Add(columnName);
+			listUsers.Columns.Add(columnID);
+            listUsers.Columns.Add(columnLocation);
 			listUsers.ContextMenu = UserContextMenu;
 			listUsers.FullRowSelect = true;
 			listUsers.HeaderStyle = ColumnHeaderStyle.Nonclickable;

@@ -18,7 +18,7 @@ namespace nUAnCE
 		public Label labelFolderName;
 		private ListView listMessages;
 		private ColumnHeader columnID;
-		private ColumnHeader columnHeader6;
+		private ColumnHeader columnSubject;
 
 		/// <summary>
 		/// Creates and lays out the controls
@@ -26,7 +26,7 @@ namespace nUAnCE
 		public void Init()
 		{
 			this.listMessages = new System.Windows.Forms.ListView();
-			this.columnHeader6 = new System.Windows.Forms.ColumnHeader();
+			this.columnSubject = new System.Windows.Forms.ColumnHeader();
 			this.labelFolderName = new System.Windows.Forms.Label();
 			this.columnID = new ColumnHeader();
 
@@ -35,7 +35,7 @@ namespace nUAnCE
 			this.labelFolderName.Text = "Folder Name";
 
 			this.listMessages.Columns.Add(this.columnID);
-			this.listMessages.Columns.Add(this.columnHeader6);
+			this.listMessages.Columns.Add(this.columnSubject);
 
 			this.listMessages.FullRowSelect = true;
 			this.listMessages.Location = new System.Drawing.Point(0, 16);
@@ -43,8 +43,8 @@ namespace nUAnCE
 			this.listMessages.LargeImageList = formMain.Instance().imageList;
 			this.listMessages.View = System.Windows.Forms.View.Details;
 			this.listMessages.ItemActivate += new System.EventHandler(this.listMessages_ItemActivate);
-			this.columnHeader6.Text = "Subject";
-			this.columnHeader6.Width = 120;
+			this.columnSubject.Text = "Subject";
+			this.columnSubject.Width = 120;
 
 			this.columnID.Text = "ID";
 			this.columnID.TextAlign = HorizontalAlignment.Right;
