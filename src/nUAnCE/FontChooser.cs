@@ -125,8 +125,7 @@ namespace nUAnCE
 
 		public static Font  GetFont()
 		{
-			Font f = new Font(fontFace, fontSize, FontStyle.Regular);
-            return f;
+			return new Font(fontFace, fontSize, FontStyle.Regular);
 		}	
 
 		/// <summary>
