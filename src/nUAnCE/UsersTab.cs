@@ -66,7 +66,7 @@ namespace nUAnCE
 
 			Resize += new EventHandler(UsersTab_Resize);
 
-            // This registration is never removed in the code shown here.
+            // This registration is never removed.
             formMain.Instance().AddFontChangeControl(listUsers);
 
 			menuItemPage.Text = "Page";
