@@ -190,14 +190,19 @@ namespace nUAnCE.Tests
 			return false;
 		}
 
+		/// <summary>
+		/// Runs on the UI thread through the harness's control: while the main form's Load shows the
+		/// Connection Details dialog, Mono has not yet noted the form's thread, and its Invoke would
+		/// run on the caller's.
+		/// </summary>
 		public T OnUI<T>(Func<T> f)
 		{
-			return (T)Main.Invoke(f);
+			return (T)pump.Invoke(f);
 		}
 
 		public void OnUI(Action a)
 		{
-			Main.Invoke(a);
+			pump.Invoke(a);
 		}
 
 		/// <summary>
